@@ -5,6 +5,7 @@ public static class ConsoleProDebug
     // Clears the ConsolePro log window.
     public static void Clear()
     {
+        Debug.Log("CPAPI:{\"cmd\":\"Clear\"}");
     }
 
     // Logs inLog to the ConsolePro popup window under the filter named inFilterName.

@@ -81,7 +81,7 @@ public class Enemy : MonoBehaviour
         m_basicBulletSettings.turnSpeed = m_settings.rocketTurnSpeed;
 
         m_basicBulletSettings.isPlayers = false;
-        m_basicBulletSettings.direction = Vector2.zero;
+        m_basicBulletSettings.direction = m_settings.shootDirection;
          m_turretTargetPosition = m_settings.targetPosition;
 
          if (m_settings.overrideStartPosition)

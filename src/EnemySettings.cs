@@ -102,3 +102,17 @@ public class EnemySettings
         this.shootDirection = Vector2.down;
     }
 }
+
+public enum EnemyType
+{
+    Move,
+    Turret,
+    Follow,
+    BossTurret
+}
+
+public enum LastStandType
+{
+    BulletExplosion,
+    ClearScreen
+}

@@ -33,3 +33,9 @@ public class SoundHolder
         public AudioMixerGroup overrideMixer;
     }
 }
+
+public enum SoundType
+{
+    Music,
+    SFX
+}

@@ -596,7 +596,7 @@ public class StageManager : MonoBehaviour
                     m_timescale.Kill();
                 }
                 
-                m_timescale = DOTween.To(() => Time.timeScale, x => Time.timeScale = x, DataManager.SharedInstance.fingerUpSlowDownTimeValue, DataManager.SharedInstance.fingerUpSlowDownDuration).SetDelay(DataManager.SharedInstance.fingerUpSpeedUpDelay).SetUpdate(true).OnComplete(() =>
+                m_timescale = DOTween.To(() => Time.timeScale, x => Time.timeScale = x, DataManager.SharedInstance.fingerUpSlowDownTimeValue, DataManager.SharedInstance.fingerUpSlowDownDuration).SetDelay(DataManager.SharedInstance.fingerUpSlowDownDelay).SetUpdate(true).OnComplete(() =>
                 {
                     m_timescale = null;
                 });

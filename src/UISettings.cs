@@ -72,3 +72,11 @@ public class AnimationSetting
 	[Tooltip("If target is null, the target will be the parent AnimationSettings target")]
 	public GameObject target;
 }
+
+public enum AnimationSettingType
+{
+	Fade,
+	Move,
+	Rotate,
+	Scale
+}
