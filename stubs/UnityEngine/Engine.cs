@@ -175,8 +175,8 @@ namespace UnityEngine
 
         static void Pass(string message)
         {
-            foreach (var b in mbs.ToArray())
-                if (b.started && Live(b)) Call(b, message);
+            foreach (var b in mbs.Where(b => b.started && Live(b)).ToArray())
+                if (Live(b)) Call(b, message);
         }
 
         static void Mark(GameObject g)
