@@ -249,7 +249,7 @@ public static class Scenes
         go.transform.localPosition = new Vector3(x, y, 0f);
         go.layer = LayerMask.NameToLayer("Enemies");
         Enemy enemy = go.GetComponent<Enemy>();
-        enemy.m_settings = new EnemySettings { type = type, health = health, speed = 3f };
+        enemy.m_settings = new EnemySettings { type = type, health = health, speed = 3f, pickupChance = 0f };
         return enemy;
     }
 

@@ -13,9 +13,17 @@ namespace UnityEngine.Monetization
 
     public class PlacementContent { }
 
+    // An ad plays for one second of real time, then finishes.
     public class ShowAdPlacementContent : PlacementContent
     {
-        public void Show(ShowAdCallbacks cb) => cb.finishCallback(ShowResult.Finished);
+        internal static ShowAdCallbacks showing;
+        internal static float until;
+
+        public void Show(ShowAdCallbacks cb)
+        {
+            showing = cb;
+            until = Time.unscaledTime + 1f;
+        }
     }
 
     public static class Monetization
@@ -24,6 +32,22 @@ namespace UnityEngine.Monetization
         public static void Initialize(string gameId, bool testMode) => isInitialized = true;
         public static bool IsReady(string placementId) => isInitialized;
         public static PlacementContent GetPlacementContent(string placementId) => new ShowAdPlacementContent();
+    }
+}
+
+namespace UnityEngine
+{
+    public static partial class Engine
+    {
+        static partial void UpdateAds()
+        {
+            Monetization.ShowAdCallbacks cb = Monetization.ShowAdPlacementContent.showing;
+            if (cb == null || Time.unscaledTime < Monetization.ShowAdPlacementContent.until) return;
+            Monetization.ShowAdPlacementContent.showing = null;
+            cb.finishCallback(Monetization.ShowResult.Finished);
+        }
+
+        static partial void ResetAds() => Monetization.ShowAdPlacementContent.showing = null;
     }
 }
 

@@ -28,10 +28,13 @@ namespace UnityEngine
         static partial void EndInputFrame();
         static partial void ResetTweens();
         static partial void UpdateTweens();
+        static partial void ResetAds();
+        static partial void UpdateAds();
 
         public static void Reset()
         {
             ResetTweens();
+            ResetAds();
             all.ForEach(Mark);
             all.Clear();
             mbs.Clear();
@@ -90,6 +93,7 @@ namespace UnityEngine
                 if (!c.done && c.frame < frame && (c.wait is WaitForSeconds ? Time.t + 1e-6 >= c.until : !(c.wait is Coroutine w) || w.done)) Step(c);
             cos.RemoveAll(c => c.done);
             UpdateTweens();
+            UpdateAds();
             for (int i = 0; i < doomed.Count; i++)
             {
                 if (doomed[i] is GameObject g)
