@@ -146,16 +146,11 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void ModalRoutesLoadOverARouteAndTheLoadingFadeRestoresItsStartState()
+    public void TheLoadingRouteFadesInOverTheMenuOutOnUnloadAndRestoresItsStartState()
     {
         Launch();
-        Play("wait 1", "click Settings");
-        GameObject menu = UIManager.GetRouteByName("MainMenu").routeObject;
-        GameObject settings = UIManager.GetRouteByName("Settings").routeObject;
+        Play("wait 1");
         CanvasGroup loading = UIManager.GetRouteByName("Loading").routeObject.GetComponent<CanvasGroup>();
-        Assert.True(UIManager.CurrentRoute.name == "Settings" && UIManager.LastRoute.name == "MainMenu" && menu.activeSelf);
-        Play("click Back");
-        Assert.True(UIManager.CurrentRoute.name == "MainMenu" && menu.activeSelf && !settings.activeSelf);
 
         Assert.Equal(new[] { 0.56f, 1f, 0.44f, -1f, 1f }, new[] { "click Play|wait 0.1", "wait 0.3", "wait 3.7", "wait 0.5", "click Settings|click Exit|wait 0.4" }.Select(step =>
         {

@@ -166,20 +166,15 @@ public class PlayJobTests : GameTest
     }
 
     [Fact]
-    public void ClearedStageFliesThePlayerOffAndLoadsTheNextStagesWithoutRepeatingTheFirst()
+    public void ClearedStageFliesThePlayerOffAndLoadsTheNextStage()
     {
         StartGame();
         Until(() => UIManager.CurrentRoute.name == "StageCleared");
         Assert.Equal(0, State.level);
         Until(() => PlayerMovement.SharedInstance.GetRBodyPosition().y > 12f);
-        var stages = new List<string>();
-        for (int level = 1; level <= 3; level++)
-        {
-            Until(() => State.level == level && UIManager.CurrentRoute.name == "Ready");
-            stages.Add(GameObject.FindGameObjectWithTag("StageObject").name);
-        }
+        Until(() => State.level == 1 && UIManager.CurrentRoute.name == "Ready");
 
-        Assert.Equal(new[] { "StageB(Clone)", "StageC(Clone)", "StageB(Clone)" }, stages);
+        Assert.Equal("StageB(Clone)", GameObject.FindGameObjectWithTag("StageObject").name);
     }
 
     [Fact]

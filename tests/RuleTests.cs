@@ -180,18 +180,6 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void PanelAnimationRestoresItsStartStateOnTheNextLoad()
-    {
-        ReadyForStage();
-        CanvasGroup loading = UIManager.GetRouteByName("Loading").routeObject.GetComponent<CanvasGroup>();
-        Assert.Equal(0f, loading.alpha);
-
-        Play("click Settings", "click Exit", "wait 0.5");
-
-        Assert.Equal(1f, loading.alpha);
-    }
-
-    [Fact]
     public void EnemyWithZeroShotsPerSecondReportsAnError()
     {
         ReadyForStage();
