@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -42,6 +43,16 @@ public abstract class GameTest : IDisposable
     {
         Launch();
         Play("wait 1", "click Play", "wait 6", "down 540 400", "wait 0.1");
+    }
+
+    // An enemy bullet fired at the player from just above it.
+    protected static void FireAtPlayer(int damage)
+    {
+        BulletsManager.SharedInstance.ShootBullet(new BulletSettings
+        {
+            isPlayers = false, type = BulletType.Shot, damage = damage, speed = 10, direction = Vector2.down,
+            initPosition = PlayerMovement.SharedInstance.GetRBodyPosition() + Vector2.up
+        });
     }
 
     protected StageManager.GameState State => StageManager.SharedInstance.GetCurrentGameState();

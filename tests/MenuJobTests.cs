@@ -232,8 +232,7 @@ public class MenuJobTests : GameTest
 
     private string Die()
     {
-        Vector2 player = PlayerMovement.SharedInstance.GetRBodyPosition();
-        BulletsManager.SharedInstance.ShootBullet(new BulletSettings { isPlayers = false, type = BulletType.Shot, damage = 4, speed = 10, direction = Vector2.down, initPosition = player + Vector2.up * 2 });
+        FireAtPlayer(4);
         return Play("wait 3", "look");
     }
 }

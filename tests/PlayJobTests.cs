@@ -226,12 +226,6 @@ public class PlayJobTests : GameTest
     private static Rigidbody2D[] Bullets(string layer) => Object.FindObjectsOfType<Bullet>()
         .Where(b => b.gameObject.layer == LayerMask.NameToLayer(layer)).Select(b => b.GetComponent<Rigidbody2D>()).ToArray();
 
-    private static void FireAtPlayer(int damage) => BulletsManager.SharedInstance.ShootBullet(new BulletSettings
-    {
-        isPlayers = false, type = BulletType.Shot, damage = damage, speed = 10, direction = Vector2.down,
-        initPosition = PlayerMovement.SharedInstance.GetRBodyPosition() + Vector2.up
-    });
-
     private void Until(System.Func<bool> done)
     {
         for (int frame = 0; frame < 3600 && !done(); frame++)

@@ -123,8 +123,7 @@ public class RuleTests : GameTest
     {
         StartGame();
         State.continues = 0;
-        Vector2 player = PlayerMovement.SharedInstance.GetRBodyPosition();
-        BulletsManager.SharedInstance.ShootBullet(new BulletSettings { type = BulletType.Shot, damage = 4, speed = 10, direction = Vector2.down, initPosition = player + new Vector2(0f, 2f) });
+        FireAtPlayer(4);
         Play("wait 3");
         string dead = Play("look");
 
