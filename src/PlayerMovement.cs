@@ -64,19 +64,8 @@ public class PlayerMovement : MonoBehaviour
         }
         m_fingerHeld = Input.GetMouseButton(0);
 
-        m_shotTimer += Time.deltaTime;
-        while (m_shotTimer >= 1f / DataManager.SharedInstance.basicShotPerSecond)
-        {
-            m_shotTimer -= 1f / DataManager.SharedInstance.basicShotPerSecond;
-            Shoot(m_shotSettings);
-        }
-
-        m_rocketTimer += Time.deltaTime;
-        while (m_rocketTimer >= 1f / DataManager.SharedInstance.rocketShotPerSecond)
-        {
-            m_rocketTimer -= 1f / DataManager.SharedInstance.rocketShotPerSecond;
-            Shoot(m_rocketSettings);
-        }
+        m_shotTimer = Shoot(m_shotSettings, m_shotTimer + Time.deltaTime, DataManager.SharedInstance.basicShotPerSecond);
+        m_rocketTimer = Shoot(m_rocketSettings, m_rocketTimer + Time.deltaTime, DataManager.SharedInstance.rocketShotPerSecond);
     }
 
     private void OnCollisionEnter2D(Collision2D other)
@@ -209,10 +198,15 @@ public class PlayerMovement : MonoBehaviour
         return settings;
     }
 
-    private void Shoot(BulletSettings settings)
+    // Fires every 1/perSecond s of the timer; returns what is left of it.
+    private float Shoot(BulletSettings settings, float timer, float perSecond)
     {
-        settings.initPosition = m_rBody.position;
-        BulletsManager.SharedInstance.ShootBullet(settings);
+        for (; timer >= 1f / perSecond; timer -= 1f / perSecond)
+        {
+            settings.initPosition = m_rBody.position;
+            BulletsManager.SharedInstance.ShootBullet(settings);
+        }
+        return timer;
     }
     #endregion
 }

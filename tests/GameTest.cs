@@ -55,5 +55,16 @@ public abstract class GameTest : IDisposable
         });
     }
 
+    // Plays frame by frame until done; returns the game time then.
+    protected float Until(Func<bool> done)
+    {
+        for (int frame = 0; frame < 3600 && !done(); frame++)
+        {
+            Play("wait 0.02");
+        }
+        Assert.True(done());
+        return Time.time;
+    }
+
     protected StageManager.GameState State => StageManager.SharedInstance.GetCurrentGameState();
 }

@@ -166,7 +166,7 @@ public class MenuJobTests : GameTest
         Transform camera = CameraManager.SharedInstance.transform;
         Vector3 rest = camera.position;
         PostProcessVolume shake = PostProcessManager.SharedInstance.m_shakeVolume;
-        WaitUntil(() => shake.weight > 0f);
+        Until(() => shake.weight > 0f);
         float weight = shake.weight;
         Assert.True(State.score > 0);
         Assert.NotEqual(rest, camera.position);
@@ -195,10 +195,10 @@ public class MenuJobTests : GameTest
     {
         Launch();
         Play("wait 1", "click Play");
-        float start = WaitUntil(() => GameObject.FindGameObjectWithTag("StageObject") != null);
-        float one = WaitUntil(() => Live("PhaseOne"));
+        float start = Until(() => GameObject.FindGameObjectWithTag("StageObject") != null);
+        float one = Until(() => Live("PhaseOne"));
         Assert.False(Live("PhaseTwo"));
-        float two = WaitUntil(() => Live("PhaseTwo"));
+        float two = Until(() => Live("PhaseTwo"));
         Assert.Equal(6f, one - start, 0.1f);
         Assert.Equal(3f, two - one, 0.1f);
     }
@@ -219,15 +219,6 @@ public class MenuJobTests : GameTest
     private static bool Live(string enemy)
     {
         return UnityEngine.Object.FindObjectsOfType<Enemy>().Any(e => e.name.StartsWith(enemy));
-    }
-
-    private float WaitUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 400 && !done(); i++)
-        {
-            Play("wait 0.05");
-        }
-        return Time.time;
     }
 
     private string Die()

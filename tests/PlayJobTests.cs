@@ -225,13 +225,4 @@ public class PlayJobTests : GameTest
 
     private static Rigidbody2D[] Bullets(string layer) => Object.FindObjectsOfType<Bullet>()
         .Where(b => b.gameObject.layer == LayerMask.NameToLayer(layer)).Select(b => b.GetComponent<Rigidbody2D>()).ToArray();
-
-    private void Until(System.Func<bool> done)
-    {
-        for (int frame = 0; frame < 3600 && !done(); frame++)
-        {
-            Play("wait 0.02");
-        }
-        Assert.True(done());
-    }
 }
