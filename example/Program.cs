@@ -31,6 +31,7 @@ public static class Program
         Engine.SetScreen(1080, 1920);
         Scenes.Register();
         Engine.LoadScene(scene);
+        Engine.Frame();
     }
 
     public static void Command(string line)

@@ -116,7 +116,7 @@ public class MenuJobTests : GameTest
     [Fact]
     public void SoundsPlayByIdFromPooledSourcesWithSavedVolumesAndUnmuteAfterTheAd()
     {
-        Launch();
+        LoadBeforeFirstFrame();
         PlayerPrefs.SetFloat("musicVolume", 5f);
         PlayerPrefs.SetFloat("SFXVolume", 0f);
         Play("wait 1");
@@ -168,10 +168,12 @@ public class MenuJobTests : GameTest
         PostProcessVolume shake = PostProcessManager.SharedInstance.m_shakeVolume;
         Until(() => shake.weight > 0f);
         float weight = shake.weight;
+        bool moved = !camera.position.Equals(rest);
         Assert.True(State.score > 0);
-        Assert.NotEqual(rest, camera.position);
         Play("wait 0.05");
         Assert.True(shake.weight > 0f && shake.weight < weight);
+        // The noise sits at its middle on whole numbers, so the shake is nil one frame in four.
+        Assert.True(moved || !camera.position.Equals(rest));
         Play("click Settings", "wait 1");
         Assert.Equal(0f, shake.weight);
         Assert.Equal(rest, camera.position);

@@ -10,7 +10,7 @@ public class PlayJobTests : GameTest
     public void NewGameLoadsStageAAndShowsReadyOverPlay()
     {
         Launch();
-        string loading = Play("wait 1", "click Play", "look");
+        string loading = Play("click Play", "look");
         string ready = Play("wait 6", "look");
 
         Assert.Contains("analytics: new_game", loading);
