@@ -27,11 +27,17 @@ public static class Program
 
     public static void Launch(int scene)
     {
+        Load(scene);
+        Engine.Frame();
+    }
+
+    // A new launch up to the scene's first frame, which plays every Start.
+    public static void Load(int scene)
+    {
         Engine.Reset();
         Engine.SetScreen(1080, 1920);
         Scenes.Register();
         Engine.LoadScene(scene);
-        Engine.Frame();
     }
 
     public static void Command(string line)

@@ -28,15 +28,6 @@ public abstract class GameTest : IDisposable
         Program.Launch(scene);
     }
 
-    // What Launch does before the first frame, so that a test can see or set what the first Start meets.
-    protected void LoadBeforeFirstFrame()
-    {
-        Engine.Reset();
-        Engine.SetScreen(1080, 1920);
-        Scenes.Register();
-        Engine.LoadScene(Scenes.Preload);
-    }
-
     protected string Play(params string[] commands)
     {
         int start = m_output.GetStringBuilder().Length;

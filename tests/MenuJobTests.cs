@@ -116,7 +116,7 @@ public class MenuJobTests : GameTest
     [Fact]
     public void SoundsPlayByIdFromPooledSourcesWithSavedVolumesAndUnmuteAfterTheAd()
     {
-        LoadBeforeFirstFrame();
+        Program.Load(Scenes.Preload);
         PlayerPrefs.SetFloat("musicVolume", 5f);
         PlayerPrefs.SetFloat("SFXVolume", 0f);
         Play("wait 1");

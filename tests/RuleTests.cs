@@ -46,7 +46,7 @@ public class RuleTests : GameTest
     [Fact]
     public void RoutesAreRefusedWithoutACurrentRouteForAModalOrWithAnUnknownName()
     {
-        LoadBeforeFirstFrame();
+        Program.Load(Scenes.Preload);
         // What UICanvas.Start does first, before it loads the initial route.
         UIManager.UpdateRoutes(UIManager.UICanvas.routes);
         string modal = Printed(() => UIManager.GoToRoute("Settings", true));
