@@ -107,6 +107,7 @@ public static class Scenes
     {
         GameObject camera = Make("Main Camera", null, typeof(Camera), typeof(CameraManager));
         camera.tag = "MainCamera";
+        camera.transform.position = new Vector3(0f, 0f, -10f);
         camera.GetComponent<Camera>().orthographicSize = 12f;
         return camera;
     }

@@ -139,6 +139,7 @@ public class DataManager : MonoBehaviour
     {
 	    m_minBound = CameraManager.SharedInstance.Camera.ViewportToWorldPoint(Vector3.zero);
 	    m_maxBound = CameraManager.SharedInstance.Camera.ViewportToWorldPoint(Vector3.one);
+	    m_minBound.z = m_maxBound.z = 0f;
     }
 
     public Vector3 GetMinScreenBound()
