@@ -123,7 +123,7 @@ public class MenuJobTests : GameTest
         AudioMixer mixer = SoundManager.SharedInstance.MasterGroup.audioMixer;
         mixer.GetFloat("VolumeMusic", out float music);
         mixer.GetFloat("VolumeSFX", out float sfx);
-        Assert.Equal(20f * Mathf.Log(0.5f), music, 3);
+        Assert.Equal(20f * MathF.Log10(0.5f), music, 3);
         Assert.Equal(-80f, sfx);
 
         for (int round = 0; round < 2; round++)

@@ -99,7 +99,7 @@ namespace UnityEngine
         public static float Min(float a, float b) => MathF.Min(a, b);
         public static int Min(int a, int b) => Math.Min(a, b);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
-        public static float Log(float f) => MathF.Log(f);
+        public static float Log10(float f) => MathF.Log10(f);
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
         public static float Abs(float f) => MathF.Abs(f);
