@@ -73,6 +73,7 @@ public class Wave : MonoBehaviour
             {
                 go.SetActive(false);
             }
+            phase.isActive = false;
         }
     }
     void OnEnable()

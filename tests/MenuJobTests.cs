@@ -193,16 +193,22 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void StageAPhaseWaveActivatesItsPhasesInOrderAfterTheirDelays()
+    public void StageAPhaseWaveActivatesItsPhasesInOrderAfterTheirDelaysAndAgainWhenReEnabled()
     {
         Launch();
         Play("wait 1", "click Play");
         float start = Until(() => GameObject.FindGameObjectWithTag("StageObject") != null);
         float one = Until(() => Live("PhaseOne"));
+        GameObject wave = Assert.Single(UnityEngine.Object.FindObjectsOfType<Wave>()).gameObject;
+        wave.SetActive(false);
+        wave.SetActive(true);
+        Assert.False(Live("PhaseOne"));
+        float again = Until(() => Live("PhaseOne"));
         Assert.False(Live("PhaseTwo"));
         float two = Until(() => Live("PhaseTwo"));
         Assert.Equal(6f, one - start, 0.1f);
-        Assert.Equal(3f, two - one, 0.1f);
+        Assert.Equal(6f, again - one, 0.1f);
+        Assert.Equal(3f, two - again, 0.1f);
     }
 
     [Fact]
