@@ -36,6 +36,7 @@ public class PanelAnimation : MonoBehaviour
 	private int m_counter;
 	private GameObject m_target;
 	private GameObject m_prevAnimationTarget;
+	private AnimationSettingType m_prevAnimationType;
 	private GameObject m_animationTarget;
 	private TweenParams m_params;
 	private Tweener m_tween;
@@ -290,7 +291,7 @@ public class PanelAnimation : MonoBehaviour
 			m_animationTarget = setting.target;
 		}
 		
-		if (m_prevAnimationTarget != m_animationTarget)
+		if (m_prevAnimationTarget != m_animationTarget || m_prevAnimationType != setting.type)
 		{
 			if (setting.type == AnimationSettingType.Fade)
 			{
@@ -407,6 +408,7 @@ public class PanelAnimation : MonoBehaviour
 		yield return m_tween.WaitForCompletion();
 
 		m_prevAnimationTarget = m_animationTarget;
+		m_prevAnimationType = setting.type;
 		m_animationTarget = null;
 	}
 	#endregion

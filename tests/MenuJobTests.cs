@@ -160,6 +160,17 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
+    public void ASerialRouteAnimationFadesAfterAMoveOnTheSameTarget()
+    {
+        Launch();
+        PanelAnimation animation = UIManager.GetRouteByName("Loading").routeObject.GetComponent<PanelAnimation>();
+        animation.showSettings.runSerial = true;
+        animation.showSettings.animations.Insert(0, new AnimationSetting { type = AnimationSettingType.Move, position = new Vector3(0f, 100f, 0f), duration = 0.2f });
+        Play("click Play", "wait 0.3");
+        Assert.InRange(animation.GetComponent<CanvasGroup>().alpha, 0.1f, 0.9f);
+    }
+
+    [Fact]
     public void AnEnemyDeathShakesTheCameraAndThePostProcessWhichDecayBackToRest()
     {
         StartGame();
