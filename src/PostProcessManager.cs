@@ -71,13 +71,13 @@ public class PostProcessManager : MonoBehaviour
     public void SetFingerUp(bool instant = false)
     {
 
+        if(m_weight != null)m_weight.Kill();
+
         if (instant)
         {
             m_overrideVolume.weight = 1f;
             return;
         }
-
-        if(m_weight != null)m_weight.Kill();
 
         m_weight = DOTween.To(() => m_overrideVolume.weight, x => m_overrideVolume.weight = x, 1f, DataManager.SharedInstance.fingerUpPPDuration).SetDelay(DataManager.SharedInstance.fingerUpPPDelay).SetEase(DataManager.SharedInstance.fingerUpPPEase).SetUpdate(true)
             .OnComplete(() =>
@@ -89,13 +89,13 @@ public class PostProcessManager : MonoBehaviour
     public void SetFingerDown(bool instant = false)
     {
         
+        if(m_weight != null)m_weight.Kill();
+
         if (instant)
         {
             m_overrideVolume.weight = 0f;
             return;
         }
-        
-        if(m_weight != null)m_weight.Kill();
 
         m_weight = DOTween.To(() => m_overrideVolume.weight, x => m_overrideVolume.weight = x, 0f, DataManager.SharedInstance.fingerDownPPDuration).SetDelay(DataManager.SharedInstance.fingerDownPPDelay).SetEase(DataManager.SharedInstance.fingerDownPPEase).SetUpdate(true)
             .OnComplete(() =>
