@@ -92,7 +92,7 @@ public class Bullet : MonoBehaviour
 
     bool IsInBounds()
     {
-        return m_screenBounds.Contains((Vector2)m_rBody.position);
+        return m_screenBounds.Contains(m_rBody.position);
     }
 
     void FixedUpdate()

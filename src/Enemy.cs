@@ -290,7 +290,7 @@ public class Enemy : MonoBehaviour
         if (m_beingDestroyed) { return; }
         if (m_killedByPlayer)
         {
-            CameraManager.SharedInstance.Shake((float)m_settings.health / 15f);
+            CameraManager.SharedInstance.Shake(m_settings.health / 15f);
             StageManager.SharedInstance.AddScore(m_settings.scoreAmount*m_settings.health);
             SoundManager.SharedInstance.PlaySFX("Explosion");
 
@@ -319,7 +319,7 @@ public class Enemy : MonoBehaviour
                         m_basicBulletSettings.initPosition = m_rBody.position;
                         for (m_counter = 0; m_counter < m_settings.lastStandBulletAmount; m_counter++)
                         {
-                            m_angle = ((float)2 * Mathf.PI) / (float)m_settings.lastStandBulletAmount * (float)m_counter;
+                            m_angle = 2 * Mathf.PI / m_settings.lastStandBulletAmount * m_counter;
                             m_basicBulletSettings.direction = new Vector2(Mathf.Cos(m_angle), Mathf.Sin(m_angle));
                             BulletsManager.SharedInstance.ShootBullet(m_basicBulletSettings);
                         }

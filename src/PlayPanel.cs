@@ -73,7 +73,7 @@ public class PlayPanel : MonoBehaviour
 
 		if (m_currentAmount < m_targetAmount)
 		{
-			m_currentAmount += Mathf.CeilToInt(((float)(m_targetAmount - m_currentAmount)) * DataManager.SharedInstance.ScoreCountSpeed);
+			m_currentAmount += Mathf.CeilToInt((m_targetAmount - m_currentAmount) * DataManager.SharedInstance.ScoreCountSpeed);
 		}
 
 		if (m_lastAmount != m_currentAmount)

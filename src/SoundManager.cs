@@ -31,7 +31,7 @@ public class SoundManager : MonoBehaviour
     {
         return volume <= 0.0001f ?
             -80f :
-            Mathf.Log10(volume / 10) * 20; ;
+            Mathf.Log10(volume / 10) * 20;
     }
 
     public void SetMusicVolume(float volume)

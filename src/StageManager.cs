@@ -125,7 +125,7 @@ public class StageManager : MonoBehaviour
 
         if (am_fingerOff == null)
         {
-            am_fingerOff = SoundManager.SharedInstance.MasterGroup.audioMixer.FindSnapshot(("FingerUp"));
+            am_fingerOff = SoundManager.SharedInstance.MasterGroup.audioMixer.FindSnapshot("FingerUp");
         }
 
         am_fingerOff.TransitionTo(DataManager.SharedInstance.AudioSnapshotTransitionDuration *
@@ -141,7 +141,7 @@ public class StageManager : MonoBehaviour
 
         if (am_play == null)
         {
-            am_play = SoundManager.SharedInstance.MasterGroup.audioMixer.FindSnapshot(("Standard"));
+            am_play = SoundManager.SharedInstance.MasterGroup.audioMixer.FindSnapshot("Standard");
         }
 
         if (instant)
@@ -162,7 +162,7 @@ public class StageManager : MonoBehaviour
         ForceTimescaleTo(1f);
         if (am_mainMenu == null)
         {
-            am_mainMenu = SoundManager.SharedInstance.MasterGroup.audioMixer.FindSnapshot(("MainMenu"));
+            am_mainMenu = SoundManager.SharedInstance.MasterGroup.audioMixer.FindSnapshot("MainMenu");
         }
         am_mainMenu.TransitionTo(0f);
     }
@@ -657,8 +657,7 @@ public class StageManager : MonoBehaviour
 
         ShowAdCallbacks showAdCallbacks = new ShowAdCallbacks();
         showAdCallbacks.finishCallback = HandleShowResult;
-        ShowAdPlacementContent ad = null;
-        ad = Monetization.GetPlacementContent(rewardedPlacementId) as ShowAdPlacementContent;
+        ShowAdPlacementContent ad = Monetization.GetPlacementContent(rewardedPlacementId) as ShowAdPlacementContent;
 
         if (ad != null)
         {

@@ -34,7 +34,7 @@ public class UIRoute
     {
         if (routeObject != null && Route != null)
         {
-            GUILayout.Label(("Route name: " + Route.routeName));
+            GUILayout.Label("Route name: " + Route.routeName);
         }
     }
 }
